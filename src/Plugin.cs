@@ -8,10 +8,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using static MoreSlugcats.MoreSlugcatsEnums;
-using CreatureTemplateType = CreatureTemplate.Type;
-using TileType = AItile.Type;
 using Fisobs.Core;
-using Noise;
 
 namespace Puppetmaster
 {
@@ -58,21 +55,21 @@ namespace Puppetmaster
                 if (!Futile.atlasManager.DoesContainElementWithName("stringspear1"))
                 {
                     Texture2D texture = new Texture2D(0, 0);
-                    texture.LoadImage(File.ReadAllBytes(path + "\\stringspear1.png"));
+                    texture.LoadImage(File.ReadAllBytes(Path.Combine(path, "stringspear1.png")));
                     texture.filterMode = FilterMode.Point;
                     Futile.atlasManager.LoadAtlasFromTexture("stringspear1", texture, false);
                 }
                 if (!Futile.atlasManager.DoesContainElementWithName("stringspear2"))
                 {
                     Texture2D texture = new Texture2D(0, 0);
-                    texture.LoadImage(File.ReadAllBytes(path + "\\stringspear2.png"));
+                    texture.LoadImage(File.ReadAllBytes(Path.Combine(path, "stringspear2.png")));
                     texture.filterMode = FilterMode.Point;
                     Futile.atlasManager.LoadAtlasFromTexture("stringspear2", texture, false);
                 }
                 if (!Futile.atlasManager.DoesContainElementWithName("stringspear3"))
                 {
                     Texture2D texture = new Texture2D(0, 0);
-                    texture.LoadImage(File.ReadAllBytes(path + "\\stringspear3.png"));
+                    texture.LoadImage(File.ReadAllBytes(Path.Combine(path, "stringspear3.png")));
                     texture.filterMode = FilterMode.Point;
                     Futile.atlasManager.LoadAtlasFromTexture("stringspear3", texture, false);
                 }

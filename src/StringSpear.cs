@@ -11,7 +11,6 @@ using static ModManager;
 using System.Runtime.InteropServices.ComTypes;
 using static Player;
 using System.Security.Policy;
-using HUD;
 using Fisobs.Properties;
 using Fisobs.Core;
 using static LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown;
@@ -116,7 +115,7 @@ public class StringSpear : Spear
                 // object.
                 if (grabbedBy.Count > 0)
                 {
-                    foreach (Creature.Grasp grasp in grabbedBy)
+                    foreach (Creature.Grasp grasp in grabbedBy.ToArray())
                     {
                         grasp.Release();
                     }
@@ -134,6 +133,14 @@ public class StringSpear : Spear
             if (flag)
             {
                 creature = this.grabbedBy[0].grabber;
+            }
+
+            // A controlled creature that has died is let go at once.
+            if (controlled != null && controlled.state.dead)
+            {
+                controlled.controlled = false;
+                controlled = null;
+                hasConnection = false;
             }
 
             // The needles map pairs each cord with the player it belongs to. Only the entry whose
@@ -312,14 +319,6 @@ public class StringSpear : Spear
                         NAndCord.umbilical.Destroy();
                     }
                     break;
-                }
-
-                // A controlled creature that has died is let go at once.
-                if (controlled != null && controlled.state.dead)
-                {
-                    controlled.controlled = false;
-                    controlled = null;
-                    hasConnection = false;
                 }
             }
         }

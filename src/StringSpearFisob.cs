@@ -1,7 +1,6 @@
 using static AbstractPhysicalObject;
 
 using Fisobs.Items;
-using Fisobs.Creatures;
 using Fisobs.Core;
 using Fisobs.Sandbox;
 using Fisobs.Properties;
