@@ -311,7 +311,7 @@ namespace Puppetmaster
                         player.animation == Player.AnimationIndex.BeamTip ||
                         player.animation == Player.AnimationIndex.StandOnBeam))) && 
                     (player.mainBodyChunk.submersion < 0.5f || player.isRivulet))
-                    if (StringSpeckles.ContainsKey((player.graphicsModule as PlayerGraphics).tailSpecks))
+                    if (player.graphicsModule != null && StringSpeckles.ContainsKey((player.graphicsModule as PlayerGraphics).tailSpecks))
                     {
                         // Pickup held without holding up cancels a tethered spear that is forming.
                         if (StringSpeckles[(player.graphicsModule as PlayerGraphics).tailSpecks])

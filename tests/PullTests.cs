@@ -60,6 +60,9 @@ public class PullTests : SceneTest
 
         Assert.Equal(0f, Tail.spearProg);
         Assert.False(Plugin.StringSpeckles[Tail]);
+
+        player.graphicsModule = null; // a room no camera shows
+        scene.Press(player, new Player.InputPackage { pckp = true });
     }
 
     [Fact]
