@@ -2,15 +2,12 @@ using BepInEx;
 using System;
 using UnityEngine;
 using RWCustom;
-using System.Security.Permissions;
 using System.Collections.Generic;
 using System.Linq;
 using LetMeSetMyNeedlesDown;
 using MoreSlugcats;
 using static ModManager;
-using System.Runtime.InteropServices.ComTypes;
 using static Player;
-using System.Security.Policy;
 using Fisobs.Properties;
 using Fisobs.Core;
 using static LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown;
@@ -32,7 +29,7 @@ public class StringSpear : Spear
     public bool controlling;
     public AbstractCreature controlled;
     public AbstractCreature previousCam;
-    public int cointer;
+    public int popOutCounter;
 
     public StringSpear(AbstractStringSpear abstr) : base(abstr, abstr.world)
     {
@@ -62,8 +59,8 @@ public class StringSpear : Spear
         // Without a link, a spear stuck in a creature pops out by itself after 41 updates.
         if (!hasConnection && mode == Mode.StuckInCreature && stuckInObject != null)
         {
-            cointer++;
-            if (cointer > 40)
+            popOutCounter++;
+            if (popOutCounter > 40)
             {
                 float k = 0;
                 // Finds this spear's own stick record so it flies out opposite to the angle it
@@ -91,7 +88,7 @@ public class StringSpear : Spear
                         room.AddObject(new WaterDrip(base.firstChunk.pos, base.firstChunk.vel * UnityEngine.Random.value * 0.5f + RWCustom.Custom.DegToVec(360f * UnityEngine.Random.value) * base.firstChunk.vel.magnitude * UnityEngine.Random.value * 0.5f, false));
                     }
                 }
-                cointer = 0;
+                popOutCounter = 0;
             }
         }
 
@@ -125,12 +122,11 @@ public class StringSpear : Spear
         }
         #endregion
 
-        #region Probability Enforments
+        #region Link
         if (hasConnection)
         {
             Creature creature = null;
-            bool flag = this.grabbedBy.Count > 0;
-            if (flag)
+            if (this.grabbedBy.Count > 0)
             {
                 creature = this.grabbedBy[0].grabber;
             }
@@ -153,12 +149,12 @@ public class StringSpear : Spear
                 if (NAndCord.needle == this)
                 {
                     //Umbilical creation
-                    bool sev = false;
+                    bool severed = false;
 
                     // suck is set first so that a cord left in another room counts as stale and is
                     // rebuilt here.
-                    if (NAndCord.umbilical != null) (NAndCord.umbilical as RatUmbilical).suck = true;
-                    if (NAndCord.umbilical == null || NAndCord.umbilical.slatedForDeletetion || (NAndCord.umbilical.room != room && (NAndCord.umbilical as RatUmbilical).suck))
+                    if (NAndCord.umbilical != null) NAndCord.umbilical.suck = true;
+                    if (NAndCord.umbilical == null || NAndCord.umbilical.slatedForDeletetion || (NAndCord.umbilical.room != room && NAndCord.umbilical.suck))
                     {
                         // canCreateUmbilical is raised only around the RatUmbilical constructor
                         // and lowered right after it.
@@ -185,7 +181,7 @@ public class StringSpear : Spear
                             if (creature.inShortcut)
                             {
                                 hasConnection = false;
-                                sev = true;
+                                severed = true;
                             }
                         }
                         // Because && binds tighter than ||, this reads as: not thrown, more than
@@ -195,12 +191,12 @@ public class StringSpear : Spear
                         {
                             hasConnection = false;
                         }
-                        // The owner leaving the spear's room breaks the link, and sev also forces
-                        // the cord to be destroyed.
+                        // The owner leaving the spear's room breaks the link, and severed also
+                        // forces the cord to be destroyed.
                         if (!(p.room == room))
                         {
                             hasConnection = false;
-                            sev = true;
+                            severed = true;
                         }
                     }
 
@@ -210,7 +206,6 @@ public class StringSpear : Spear
                         // once, then cleared.
                         if (controlling)
                         {
-                            bool fail = false;
                             if (controlled != null && controlled.realizedCreature != null)
                             {
                                 var s = controlled.realizedCreature;
@@ -218,25 +213,22 @@ public class StringSpear : Spear
                                 // thrower's live input so they are non-null from the first frame.
                                 if (s.lastInputWithDiagonals == null)
                                 {
-                                    s.lastInputWithDiagonals = new Player.InputPackage?(RWInput.PlayerInput(p.playerState.playerNumber, room.game.rainWorld));
+                                    s.lastInputWithDiagonals = RWInput.PlayerInput(p.playerState.playerNumber, room.game.rainWorld);
                                 }
 
                                 if (s.inputWithDiagonals == null)
                                 {
-                                    s.inputWithDiagonals = new Player.InputPackage?(RWInput.PlayerInput(p.playerState.playerNumber, room.game.rainWorld));
+                                    s.inputWithDiagonals = RWInput.PlayerInput(p.playerState.playerNumber, room.game.rainWorld);
                                 }
                             }
-                            if (!fail)
-                            {
-                                // The player is stored as previousCam so the camera can return to
-                                // them when the link ends.
-                                previousCam = p.abstractCreature;
-                                if(controlled != null) controlled.controlled = true;
-                                if (!Plugin.controlling.ContainsKey(p)) Plugin.controlling.Add(p, true);
-                                Plugin.controlling[p] = true;
-                                this.room.game.cameras[0].followAbstractCreature = controlled;
-                                this.controlling = false;
-                            }
+                            // The player is stored as previousCam so the camera can return to
+                            // them when the link ends.
+                            previousCam = p.abstractCreature;
+                            if(controlled != null) controlled.controlled = true;
+                            if (!Plugin.controlling.ContainsKey(p)) Plugin.controlling.Add(p, true);
+                            Plugin.controlling[p] = true;
+                            this.room.game.cameras[0].followAbstractCreature = controlled;
+                            this.controlling = false;
                         }
 
                         // Ends control when the player's controlling flag was cleared while the
@@ -272,7 +264,7 @@ public class StringSpear : Spear
                         // the map.
                         if (!hasConnection)
                         {
-                            (NAndCord.umbilical as RatUmbilical).suck = false;
+                            NAndCord.umbilical.suck = false;
                             if (this.previousCam != null)
                             {
                                 this.room.game.cameras[0].followAbstractCreature = this.previousCam;
@@ -314,7 +306,7 @@ public class StringSpear : Spear
                     // This applies when the owner changed rooms or the grabber entered a shortcut.
                     // NAndCord.umbilical is non-null here because it was created above if it was
                     // missing.
-                    if (sev)
+                    if (severed)
                     {
                         NAndCord.umbilical.Destroy();
                     }
@@ -326,32 +318,32 @@ public class StringSpear : Spear
 
     public override bool HitSomething(SharedPhysics.CollisionResult result, bool eu)
     {
-        bool flag = base.HitSomething(result, eu);
-        if (flag)
+        bool hit = base.HitSomething(result, eu);
+        if (hit)
         {
             Creature creature = null;
-            Player g = null;
-            bool arg = false;
+            Player thrower = null;
+            bool thrownByPlayer = false;
             if (result.obj != null)
             {
                 creature = (result.obj as Creature);
                 if (creature != null)
                 {
-                    g = (this.thrownBy as Player);
-                    arg = (g != null);
+                    thrower = (this.thrownBy as Player);
+                    thrownByPlayer = (thrower != null);
                 }
             }
             // Only a creature hit while thrown by a player becomes the controlled one. Control
             // itself starts on the next Update. The first player to take a creature keeps the
             // controllingPlayer entry.
-            if (arg)
+            if (thrownByPlayer)
             {
                 controlled = creature.abstractCreature;
                 controlling = true;
-                if (this.thrownBy != null && !Plugin.controllingPlayer.ContainsKey(controlled)) Plugin.controllingPlayer.Add(controlled, g);
+                if (this.thrownBy != null && !Plugin.controllingPlayer.ContainsKey(controlled)) Plugin.controllingPlayer.Add(controlled, thrower);
             }
         }
-        return flag;
+        return hit;
     }
 
     /// <summary>
@@ -359,12 +351,12 @@ public class StringSpear : Spear
     /// </summary>
     public bool CanControl()
     {
-        return this.thrownBy != null && (this.thrownBy as Player) is Player player && player.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Spear && this.hasConnection;
+        return this.thrownBy is Player player && player.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Spear && this.hasConnection;
     }
 
     #endregion
 
-    #region Grapphics
+    #region Graphics
     public override void InitiateSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam)
     {
         if (stuckIns != null)
