@@ -76,7 +76,7 @@ namespace Puppetmaster
 
                 // The static tables hold players and graphics from one cycle, so they are emptied
                 // on a win.
-                On.RainWorldGame.Win += ClearThe;
+                On.RainWorldGame.Win += ClearTheTables;
 
                 On.Player.MovementUpdate += Player_MovementUpdate;
                 On.Player.GrabUpdate += Player_GrabUpdate;
@@ -128,7 +128,7 @@ namespace Puppetmaster
                 }
             }
         }
-        public static void ClearThe(On.RainWorldGame.orig_Win orig, RainWorldGame self, bool malnourished)
+        public static void ClearTheTables(On.RainWorldGame.orig_Win orig, RainWorldGame self, bool malnourished)
         {
             orig(self, malnourished);
             StringSpeckles.Clear();
@@ -171,7 +171,7 @@ namespace Puppetmaster
             {
                 // Same input test the game uses for pulling a normal spear from the tail: hold up
                 // with no sideways input, jump or throw, and not underwater unless Rivulet.
-                bool proggeryMelee = ((player.input[0].x == 0 && player.input[0].y > 0 && !player.input[0].jmp && !player.input[0].thrw) ||
+                bool wantsToPull = ((player.input[0].x == 0 && player.input[0].y > 0 && !player.input[0].jmp && !player.input[0].thrw) ||
                     (
                     ModManager.MMF && 
                     player.input[0].x == 0 && 
@@ -183,7 +183,7 @@ namespace Puppetmaster
                         player.animation == Player.AnimationIndex.StandOnBeam))) 
                         && (player.mainBodyChunk.submersion < 0.5f || player.isRivulet);
                 // Needs a free hand and tail graphics; the pickup button must be held.
-                if (proggeryMelee && player.graphicsModule != null && ((player.graphicsModule as PlayerGraphics).tailSpecks != null)
+                if (wantsToPull && player.graphicsModule != null && ((player.graphicsModule as PlayerGraphics).tailSpecks != null)
                     && player.input[0].pckp
                     && player.SlugCatClass == MoreSlugcatsEnums.SlugcatStatsName.Spear && (player.grasps[0] == null || player.grasps[1] == null))
                 {
@@ -246,10 +246,10 @@ namespace Puppetmaster
                         ts.setSpearProgress(0f);
                         // Random.Range with ints excludes the top, so stringType is 1, 2 or 3, one
                         // per sprite.
-                        AbstractStringSpear abstractSpear2 = new AbstractStringSpear(player.room.world, player.room.GetWorldCoordinate(player.mainBodyChunk.pos), player.room.game.GetNewID(), UnityEngine.Random.Range(1, 4));
-                        player.room.abstractRoom.AddEntity(abstractSpear2);
-                        abstractSpear2.pos = player.abstractCreature.pos;
-                        abstractSpear2.RealizeInRoom();
+                        AbstractStringSpear abstractSpear = new AbstractStringSpear(player.room.world, player.room.GetWorldCoordinate(player.mainBodyChunk.pos), player.room.game.GetNewID(), UnityEngine.Random.Range(1, 4));
+                        player.room.abstractRoom.AddEntity(abstractSpear);
+                        abstractSpear.pos = player.abstractCreature.pos;
+                        abstractSpear.RealizeInRoom();
                         Vector2 p = player.bodyChunks[0].pos; //pos vel
                         Vector2 v = RWCustom.Custom.DirVec(player.bodyChunks[1].pos, player.bodyChunks[0].pos); //..vel
                         // When the body is upright and head above hips, the spear starts 5 units
@@ -259,10 +259,10 @@ namespace Puppetmaster
                         {
                             p += RWCustom.Custom.DirVec(player.bodyChunks[1].pos, player.bodyChunks[0].pos) * 5;
                             v *= -1;
-                            v.x += (0.4f * (float)player.flipDirection);
+                            v.x += (0.4f * player.flipDirection);
                             v.Normalize();
                         }
-                        StringSpear spear = (abstractSpear2.realizedObject as StringSpear);
+                        StringSpear spear = abstractSpear.realizedObject as StringSpear;
                         spear.firstChunk.HardSetPosition(p);
                         // The launch speed is divided by mass and capped at 6.
                         spear.firstChunk.vel = Vector2.ClampMagnitude((v * 2 + RWCustom.Custom.RNV() * UnityEngine.Random.value) / spear.firstChunk.mass, 6);
@@ -276,12 +276,12 @@ namespace Puppetmaster
                         for (int l = LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.needles.Count - 1; l >= 0; l--)
                         {
                             KeyValuePair<LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.NeedleAndCord, Player> x = LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.needles.ElementAt(l);
-                            LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.NeedleAndCord nil = x.Key;
+                            LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.NeedleAndCord needleAndCord = x.Key;
                             Player p2 = x.Value;
-                            if (nil.needle.slatedForDeletetion || p2.slatedForDeletetion || 
-                                ((nil.needle is StringSpear) && !(nil.needle as StringSpear).hasConnection))
+                            if (needleAndCord.needle.slatedForDeletetion || p2.slatedForDeletetion || 
+                                ((needleAndCord.needle is StringSpear) && !(needleAndCord.needle as StringSpear).hasConnection))
                             {
-                                LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.needles.Remove(nil);
+                                LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.needles.Remove(needleAndCord);
                             }
                         }
                         // A tether is recorded only if a player holds the new spear; otherwise it
@@ -291,7 +291,7 @@ namespace Puppetmaster
                             LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.NeedleAndCord x = new LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.NeedleAndCord();
                             x.needle = spear;
                             LetMeSetMyNeedlesDown.LetMeSetMyNeedlesDown.needles.Add(x, player);
-                            (abstractSpear2.realizedObject as StringSpear).hasConnection = true;
+                            spear.hasConnection = true;
                         }
                         else
                         {
