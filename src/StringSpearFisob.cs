@@ -23,9 +23,7 @@ public class StringSpearFisob : Fisob
     public override AbstractPhysicalObject? Parse(World world, EntitySaveData entitySaveData, SandboxUnlock? unlock)
     {
         // CustomData holds stringType as text. Empty or non-numeric data falls back to 1.
-        var d = entitySaveData.CustomData;
-        int e;
-        return new AbstractStringSpear(world, entitySaveData.Pos, entitySaveData.ID, int.TryParse(d, out e) ? e : 1);
+        return new AbstractStringSpear(world, entitySaveData.Pos, entitySaveData.ID, int.TryParse(entitySaveData.CustomData, out int stringType) ? stringType : 1);
     }
 
     //Variables/Functions
